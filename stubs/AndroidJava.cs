@@ -14,7 +14,7 @@ namespace UnityEngine
 
         public AndroidJavaObject(string className, params object[] args)
         {
-            _type = typeof(AndroidJavaObject).Assembly.GetType(className, true);
+            _type = FindClass(className);
             _object = Activator.CreateInstance(_type, Unwrap(args));
         }
 
@@ -61,6 +61,11 @@ namespace UnityEngine
             return method.Invoke(target, args);
         }
 
+        protected static Type FindClass(string className)
+        {
+            return typeof(AndroidJavaObject).Assembly.GetType(className, true);
+        }
+
         private static object[] Unwrap(object[] args)
         {
             return args.Select(arg => arg is AndroidJavaObject javaObject ? javaObject._object : arg).ToArray();
@@ -69,7 +74,7 @@ namespace UnityEngine
 
     public class AndroidJavaClass : AndroidJavaObject
     {
-        public AndroidJavaClass(string className) : base(typeof(AndroidJavaClass).Assembly.GetType(className, true), null)
+        public AndroidJavaClass(string className) : base(FindClass(className), null)
         {
         }
     }

@@ -150,7 +150,7 @@ public class BipManagerTests
     }
 
     [Fact]
-    public void CrossFade_FromTheCurrentPose_MovesPartWayAndKeepsMovingOnRepeat()
+    public void CrossFade_FromTheCurrentPose_MovesPartWayKeepsMovingOnRepeatAndLeavesUnchosenBones()
     {
         BipManager manager = NewManager();
         BipManager.BipMotion motion = NewMotion("walk", 10);
@@ -163,21 +163,12 @@ public class BipManagerTests
         manager.CrossFade(motion, 1F, 0.5F);
         Assert.Equal(6.5F, FrameOf(manager.bips[BipManager.BIP_SPINE]));
         AssertAngles(new Vector3(0, 65, 0), manager.bips[BipManager.BIP_SPINE].localRotation);
-    }
-
-    [Fact]
-    public void CrossFade_FromTheCurrentPose_ChosenBones_LeavesTheOthersAlone()
-    {
-        BipManager manager = NewManager();
-        BipManager.BipMotion motion = NewMotion("walk", 10);
-        manager.Motion(motion, 0);
 
         manager.CrossFade(motion, 8, 0.25F, BipManager.BIP_NECK);
         manager.CrossFade(motion, 1F, 0.5F, BipManager.BIP_HEAD);
-
-        Assert.Equal(2, FrameOf(manager.bips[BipManager.BIP_NECK]));
-        Assert.Equal(4.5F, FrameOf(manager.bips[BipManager.BIP_HEAD]));
-        Assert.Equal(0, FrameOf(manager.bips[BipManager.BIP_SPINE]));
+        Assert.Equal(6.5F + (8 - 6.5F) * 0.25F, FrameOf(manager.bips[BipManager.BIP_NECK]));
+        Assert.Equal(6.5F + (9 - 6.5F) * 0.5F, FrameOf(manager.bips[BipManager.BIP_HEAD]));
+        Assert.Equal(6.5F, FrameOf(manager.bips[BipManager.BIP_SPINE]));
     }
 
     [Fact]
