@@ -51,8 +51,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Calls the method of target's class (the static one when target is null) that has this
-        /// name and as many parameters as args.
+        /// Calls type's method (a static one when target is null) that has this name and as many
+        /// parameters as args.
         /// </summary>
         internal static object Invoke(Type type, object target, string methodName, object[] args)
         {

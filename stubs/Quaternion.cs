@@ -60,10 +60,5 @@ namespace UnityEngine
         {
             return (radians / DEG_TO_RAD % 360 + 360) % 360;
         }
-
-        public override string ToString()
-        {
-            return string.Format("({0:F3}, {1:F3}, {2:F3}, {3:F3})", x, y, z, w);
-        }
     }
 }
